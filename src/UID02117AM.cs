@@ -301,6 +301,7 @@ namespace Ixlelin.UserPanel
                     _Entity.USECURITY_CODE4 = _RetrieveEntity.ZSECURITY_CODE4;
                     _Entity.USECURITY_CODE5 = _RetrieveEntity.ZSECURITY_CODE5;
                     _Entity.USECURITY_CODE6 = _RetrieveEntity.ZSECURITY_CODE6;
+                    _Entity.USECURITY_RIGHT = _RetrieveEntity.ZSECURITY_RIGHT;
                     _Entity.DATA_STATUS_CODE = "Verified";
                 }
             }
@@ -358,6 +359,7 @@ namespace Ixlelin.UserPanel
             _Entity.USECURITY_CODE4 = _AddnewEntity.ZSECURITY_CODE4;
             _Entity.USECURITY_CODE5 = _AddnewEntity.ZSECURITY_CODE5;
             _Entity.USECURITY_CODE6 = _AddnewEntity.ZSECURITY_CODE6;
+            _Entity.USECURITY_RIGHT = _AddnewEntity.ZSECURITY_RIGHT;
 
             _AddnewEntity.SVIA_CODE = _Entity.SVIA_CODE;
             _AddnewEntity.SVIA_NAME01 = _Entity.SVIA_NAME01;
@@ -414,6 +416,7 @@ namespace Ixlelin.UserPanel
                     _Entity.USECURITY_CODE4 = _UpdateEntity.ZSECURITY_CODE4;
                     _Entity.USECURITY_CODE5 = _UpdateEntity.ZSECURITY_CODE5;
                     _Entity.USECURITY_CODE6 = _UpdateEntity.ZSECURITY_CODE6;
+                    _Entity.USECURITY_RIGHT = _UpdateEntity.ZSECURITY_RIGHT;
                     _Entity.DATA_STATUS_CODE = "Verified";
                 }
                 else

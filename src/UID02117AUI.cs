@@ -73,7 +73,7 @@ namespace Ixlelin.UserPanel
                     _XEventArgs.Data["LOOKUP_COLUMN_NAME"] = "SVIA_CODE";
 
 					_UID02117AV.ZZPanels["UID02117A", "lookup"] = _UID02117AV.ZZLookup;
-					_UID02117AV.ZZPanels["UID02117A", "column"] = _UID02117AV.ZZLookup;
+					_UID02117AV.ZZPanels["UID02117A", "column"] = _UID02117AV.ZZWebOption;
 				}
 
 			}
