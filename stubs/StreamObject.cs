@@ -99,8 +99,10 @@ namespace Dot.StreamObject
 
 		public void Close()
 		{
-			if (Connection != null)
-				Connection.Dispose();
+			if (Connection == null)
+				return;
+			Execute("ROLLBACK");
+			Connection.Dispose();
 			Connection = null;
 		}
 

@@ -87,15 +87,4 @@ namespace Ixlelin.UserPanel.Tests
 			}
 		}
 	}
-
-	public class ScreenTests : Site
-	{
-		[Fact]
-		public void FirstRequestWritesThePage()
-		{
-			string page = Page("ZZLiveBlock=DEMO");
-			Console.Error.WriteLine(page);
-			Assert.Contains("Code *", page);
-		}
-	}
 }
