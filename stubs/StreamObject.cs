@@ -324,7 +324,7 @@ namespace Dot.StreamObject
 	/// <summary>Result rows: each row maps a declared column's Name to its value, and PK_DATA to the row's key.</summary>
 	public class Wxf
 	{
-		public readonly List<string> Columns = new List<string>();
+		internal readonly List<string> Columns = new List<string>();
 		public readonly List<Dictionary<string, object>> Rows = new List<Dictionary<string, object>>();
 		private Dictionary<string, object> _Row;
 

@@ -265,7 +265,7 @@ namespace Ixlelin.Framework.UI
 			}
 			writer.Write("</table>" + Window.Input("hidden", Name + "_PAGE", page.ToString(), "") + "<div class=\"pager\">");
 			for (int i = 1; i <= pages; i++)
-				writer.Write(i == page ? " <b>" + i + "</b>" : " <a href=\"#\" onclick=\"page('" + Name + "'," + i + ")\">" + i + "</a>");
+				writer.Write(i == page ? " <b>" + i + "</b>" : " <button type=\"button\" onclick=\"page('" + Name + "'," + i + ")\">" + i + "</button>");
 			writer.Write("</div>");
 		}
 	}
@@ -320,7 +320,7 @@ namespace Ixlelin.Framework.UI
 	{
 		private const string SCRIPT = "function zz(a,s,o,c){var f=document.forms[0];if(c)f.querySelectorAll('.f').forEach(function(e){e.value='';});"
 			+ "f.ZZEventArgs.value=a;f.ZZEventStatus.value=s;f.ZZEventOpts.value=o||'';f.submit();}"
-			+ "function page(n,p){document.forms[0][n+'_PAGE'].value=p;zz('ACTIVETAB','VIEW');}";
+			+ "function page(n,p){var f=document.forms[0];f[n+'_PAGE'].value=p;f.submit();}";
 
 		private WebLookup _Lookup = new WebLookup();
 		private XForm _Form = new XForm();
