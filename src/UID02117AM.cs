@@ -114,7 +114,7 @@ namespace Ixlelin.UserPanel
 
             Dot.StreamObject.QueryRows objRows = new Dot.StreamObject.QueryRows(this.Trans);
             objRows.CommandText = objZZQLite.SQLStatement;
-            objRows.Top = 10;
+            objRows.Top = objEventArgs.Top;
             objRows.Open();
             Dot.StreamObject.Wxf  objWxf = new Dot.StreamObject.Wxf();
             objWxf.XDeclareStart();

@@ -194,6 +194,9 @@ namespace Ixlelin.UserPanel.Tests
 			Assert.Equal("SVIA_CODE=B3", Encoding.UTF8.GetString(System.Convert.FromBase64String((string)rows.Rows[0]["PK_DATA"])));
 			Assert.Equal(3, model.Search(new XEventArgs { Top = 5 }, Record("")).Wxf.Rows.Count);
 			Assert.Equal(new[] { "UID02117A:NotAccessRight" }, Errors(Model("NOBODY").Search(args, Record(""))));
+			foreach (int i in Enumerable.Range(1, 9))
+				model.AddNew(Record("D" + i, "Name D" + i));
+			Assert.Equal(11, model.Search(new XEventArgs { Top = 11 }, Record("")).Wxf.Rows.Count);
 		}
 	}
 }
