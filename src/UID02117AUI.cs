@@ -35,11 +35,11 @@ namespace Ixlelin.UserPanel
 			_XEventArgs.UDEF_CODE = cDefined_Code;
 			UID02117AE oUID02117AE = _UID02117AV.Entity;
 
-			if((cDefined_Code == "LOOKUP"))
+			if(cDefined_Code == "LOOKUP")
 			{
-				if((_UID02117AV.ZZWebOption != ""))
+				if(_UID02117AV.ZZWebOption != "")
 				{
-					if((_UID02117AV.ZZWebOption != "ZZLOOKUP_ANY_COLUMN"))
+					if(_UID02117AV.ZZWebOption != "ZZLOOKUP_ANY_COLUMN")
 					{
 						// A named column is passed straight through as the lookup column and
 						// remembered in the panel state, so returning to the tab can restore it.
@@ -78,7 +78,7 @@ namespace Ixlelin.UserPanel
 
 			}
 			else
-			if((cDefined_Code == "PICKUP"))
+			if(cDefined_Code == "PICKUP")
 			{
 				// The pick-up payload is '|'-separated name=value pairs with Base64 values, as
 				// PK_DATA produces them. Only SVIA_CODE is read back as the key.
@@ -300,7 +300,6 @@ namespace Ixlelin.UserPanel
 			// DbName must be set here, because Process opens the transaction on it.
 			DbName = _UID02117AV.DbName;
 
-			DbName = _UID02117AV.DbName;
 			ZZEventArgs = _UID02117AV.ZZEventArgs;
 			ZZVIEW_STATUS_CODE = _UID02117AV.ZZVIEW_STATUS_CODE;
 
