@@ -468,9 +468,9 @@ namespace Ixlelin.UserPanel
 					// Built with a leading separator, giving
 					// ";SVIATBM.SVIA_CODE;SVIATBM.SVIA_NAME01". It has to keep the same form as a
 					// ';'-joined choice.
-					string widthStr = "";
-					widthStr += ";" + "SVIATBM.SVIA_CODE";
-					widthStr += ";" + "SVIATBM.SVIA_NAME01";
+					string cColumnName = "";
+					cColumnName += ";" + "SVIATBM.SVIA_CODE";
+					cColumnName += ";" + "SVIATBM.SVIA_NAME01";
 
 					ZZTrace.Error(ZFILE_NAME, "lookup_xxxxxx" + _WebOption.Text);
 					// A choice containing ';' is taken as a column list and searched in any-column
@@ -482,7 +482,7 @@ namespace Ixlelin.UserPanel
 					}
 					else if (_WebOption.Text == "ZZLOOKUP_ANY_COLUMN")
 					{
-						_WebCellsPanel.AddXWhereClause("ZZLOOKUP_ANY_COLUMN", widthStr, _WebLookup.Text);
+						_WebCellsPanel.AddXWhereClause("ZZLOOKUP_ANY_COLUMN", cColumnName, _WebLookup.Text);
 					}
 					else
 					{
